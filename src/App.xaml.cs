@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace SharkClock32
+{
+    public partial class App : Application
+    {
+    }
+}
