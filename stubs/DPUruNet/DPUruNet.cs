@@ -68,7 +68,7 @@ namespace DPUruNet
 
         public Constants.ResultCode Open(Constants.CapturePriority prioridad)
         {
-            return Directory.Exists(this.carpeta) ? Constants.ResultCode.DP_SUCCESS : Constants.ResultCode.DP_DEVICE_FAILURE;
+            return this.GetStatus();
         }
 
         public Constants.ResultCode GetStatus()

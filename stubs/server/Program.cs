@@ -33,8 +33,9 @@ Ruta("/api/getEmployees", cuerpo => Results.Json(new JsonObject
 Ruta("/api/getSettings", cuerpo =>
 {
     var entrada = datos["settings"].DeepClone().AsObject();
-    entrada["serverTime"] = DateTime.Now.ToString("hh:mm:ss tt", CultureInfo.InvariantCulture);
-    entrada["date"] = DateTime.Now.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+    var ahora = DateTime.Now;
+    entrada["serverTime"] = ahora.ToString("hh:mm:ss tt", CultureInfo.InvariantCulture);
+    entrada["date"] = ahora.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
     return Results.Json(new JsonObject
     {
         ["message"] = "ok",
@@ -48,8 +49,9 @@ Ruta("/api/registerAttendance", cuerpo =>
     var empleado = empleados.FirstOrDefault(e => (string)e["idno"] == (string)cuerpo["idno"]);
     if (empleado == null) return Results.Json(new JsonObject { ["error"] = "Empleado no encontrado, intente de nuevo" });
     var tipo = (string)cuerpo["type"] == "timeout" ? "timeout" : "timein";
-    var hora = DateTime.Now.ToString("hh:mm:ss tt", CultureInfo.InvariantCulture);
-    checadas.Add($"{DateTime.Now:yyyy-MM-dd} {hora} {tipo} {empleado["idno"]} {empleado["firstname"]} {empleado["lastname"]}");
+    var ahora = DateTime.Now;
+    var hora = ahora.ToString("hh:mm:ss tt", CultureInfo.InvariantCulture);
+    checadas.Add($"{ahora:yyyy-MM-dd} {hora} {tipo} {empleado["idno"]} {empleado["firstname"]} {empleado["lastname"]}");
     Console.WriteLine(checadas[checadas.Count - 1]);
     return Results.Json(new JsonObject
     {
