@@ -95,8 +95,7 @@ namespace SharkClock32
 
             // Settings load first because refreshTimerBDD reads api and api_connected, which
             // refreshSettingsBDD sets.
-            this.refreshSettingsBDD();
-            this.refreshTimerBDD();
+            this.timerBDD_Tick(this, EventArgs.Empty);
             this.inicializarLector();
         }
 
@@ -187,8 +186,17 @@ namespace SharkClock32
 
         private void timerBDD_Tick(object sender, System.EventArgs e)
         {
-            this.refreshSettingsBDD();
-            this.refreshTimerBDD();
+            // A server that is down or answers with an error leaves the last synced data in place
+            // until the next tick.
+            try
+            {
+                this.refreshSettingsBDD();
+                this.refreshTimerBDD();
+            }
+            catch (Exception)
+            {
+                this.clockLabelActualizado.Text = configuracion.messageTitle_NoServerConnection;
+            }
         }
 
         public void refreshTimerBDD()
@@ -216,6 +224,7 @@ namespace SharkClock32
                 }
                 StreamReader reader = new StreamReader(((HttpWebResponse)request.GetResponse()).GetResponseStream());
                 String responseString = reader.ReadToEnd();
+                reader.Close();
                 Employees dataRequest = JsonConvert.DeserializeObject<Employees>(responseString);
                 this.listaEmpleadosAPI = dataRequest;
                 this.checkCambiosBDDLocal();
@@ -251,6 +260,7 @@ namespace SharkClock32
             }
             StreamReader reader = new StreamReader(((HttpWebResponse)request.GetResponse()).GetResponseStream());
             String responseString = reader.ReadToEnd();
+            reader.Close();
             SettingsAPI dataRequest = JsonConvert.DeserializeObject<SettingsAPI>(responseString);
             // Only the first settings entry is used. Without any entry, a new ResultSettingsAPI
             // supplies default values.
@@ -284,7 +294,7 @@ namespace SharkClock32
             TimeSpan result = serverTime.Subtract(actualClocktime);
             this.configuracion.diferencia = result;
 
-            DateTime actualDateTime = Convert.ToDateTime(DateTime.Now);
+            DateTime actualDateTime = Convert.ToDateTime(DateTime.Today);
             DateTime serverDateTime = Convert.ToDateTime(configuracion.date);
             TimeSpan resultDate = serverDateTime.Subtract(actualDateTime);
             this.configuracion.diferenciaDias = resultDate;
@@ -352,6 +362,7 @@ namespace SharkClock32
                 }
                 StreamReader reader = new StreamReader(((HttpWebResponse)request.GetResponse()).GetResponseStream());
                 String responseString = reader.ReadToEnd();
+                reader.Close();
                 Employees dataRequest = JsonConvert.DeserializeObject<Employees>(responseString);
                 // Success only means the request completed and the body parsed. Any exception,
                 // including a refused connection or an invalid URL, returns false.
@@ -748,6 +759,7 @@ namespace SharkClock32
             }
             StreamReader reader = new StreamReader(((HttpWebResponse)request.GetResponse()).GetResponseStream());
             String responseString = reader.ReadToEnd();
+            reader.Close();
             fingerprintResponse dataRequest = JsonConvert.DeserializeObject<fingerprintResponse>(responseString);
             // On success the window is closed before the message box, so the next capture
             // identifies again.
@@ -881,9 +893,17 @@ namespace SharkClock32
 
             StreamReader reader = new StreamReader(((HttpWebResponse)request.GetResponse()).GetResponseStream());
             String responseString = reader.ReadToEnd();
+            reader.Close();
             attendanceResponse data2 = JsonConvert.DeserializeObject<attendanceResponse>(responseString);
-            this.respuesta = data2;
-            this.mensajeAbierto = true;
+            // A new result restarts the message even while an earlier one is shown. The fields are
+            // set on the UI thread, where the timer reads them.
+            Dispatcher.Invoke(() =>
+            {
+                this.respuesta = data2;
+                this.contador = 0;
+                this.mensajeMostrado = false;
+                this.mensajeAbierto = true;
+            });
         }
 
         public void ShowMensaje(attendanceResponse response)
@@ -1013,7 +1033,14 @@ namespace SharkClock32
                     {
                         // api_rfid governs card and PIN entry, and entrada chooses between timein
                         // and timeout.
-                        this.registrarEntradaSalida(this.clockTxtID.Text, (this.entrada == true ? "timein" : "timeout"), "", "");
+                        try
+                        {
+                            this.registrarEntradaSalida(this.clockTxtID.Text, (this.entrada == true ? "timein" : "timeout"), "", "");
+                        }
+                        catch (Exception)
+                        {
+                            MessageBox.Show(configuracion.messageDescription_NoConnection, configuracion.messageTitle_NoConnection, MessageBoxButton.OK, MessageBoxImage.Error);
+                        }
                     }
                     else
                     {
