@@ -133,13 +133,13 @@ namespace SharkClock32
             var indexDay = (int)dateActual.DayOfWeek;
             dateActual = DateTime.Now;
             dateActual = dateActual.AddDays(configuracion.diferenciaDias.Days);
-            var day2 = dateActual.Day;
+            var day = dateActual.Day;
             dateActual = DateTime.Now;
             dateActual = dateActual.AddDays(configuracion.diferenciaDias.Days);
-            var month2 = dateActual.Month;
+            var month = dateActual.Month;
             dateActual = DateTime.Now;
             dateActual = dateActual.AddDays(configuracion.diferenciaDias.Days);
-            var year2 = dateActual.Year;
+            var year = dateActual.Year;
             
             // DayOfWeek counts from Sunday as 0, so daysName and defaultDaysName need seven
             // non-empty entries starting with Sunday. The first letter of the chosen name is
@@ -153,7 +153,7 @@ namespace SharkClock32
             dateTime = Convert.ToDateTime(dateActual.ToString("hh:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture));
             this.clockHoraHoy.Text = dateTime.Add(configuracion.diferencia).ToString("hh:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture);
             // Month names are indexed from 0, so the list needs twelve entries with January first.
-            this.clockMesDiaAnio.Text = configuracion.monthsName.Count > 0 ? (configuracion.monthsName[month2-1] + " " + day2.ToString() + ", " + year2.ToString()) : (configuracion.defaultMonthsName[month2 - 1] + " " + day2.ToString() + ", " + year2.ToString());
+            this.clockMesDiaAnio.Text = configuracion.monthsName.Count > 0 ? (configuracion.monthsName[month-1] + " " + day.ToString() + ", " + year.ToString()) : (configuracion.defaultMonthsName[month - 1] + " " + day.ToString() + ", " + year.ToString());
 
             // Punch results are shown from this UI timer rather than where they arrive. A
             // fingerprint punch reaches registrarEntradaSalida from the reader's capture callback,
@@ -668,8 +668,8 @@ namespace SharkClock32
                                         // Stored prints are full Fid XML, as sent by
                                         // guardarFingerprint. Features are therefore extracted
                                         // again for every enrolled row on each capture.
-                                        Fid fiddd = Fid.DeserializeXml(huella);
-                                        resultConversion = FeatureExtraction.CreateFmdFromFid(fiddd, Constants.Formats.Fmd.ANSI);
+                                        Fid fid = Fid.DeserializeXml(huella);
+                                        resultConversion = FeatureExtraction.CreateFmdFromFid(fid, Constants.Formats.Fmd.ANSI);
                                         this.firstFinger = resultConversion.Data;
 
                                         CompareResult resultCompare = Comparison.Compare(firstFinger, 0, secondFinger, 0);
@@ -894,12 +894,12 @@ namespace SharkClock32
             StreamReader reader = new StreamReader(((HttpWebResponse)request.GetResponse()).GetResponseStream());
             String responseString = reader.ReadToEnd();
             reader.Close();
-            attendanceResponse data2 = JsonConvert.DeserializeObject<attendanceResponse>(responseString);
+            attendanceResponse dataRequest = JsonConvert.DeserializeObject<attendanceResponse>(responseString);
             // A new result restarts the message even while an earlier one is shown. The fields are
             // set on the UI thread, where the timer reads them.
             Dispatcher.Invoke(() =>
             {
-                this.respuesta = data2;
+                this.respuesta = dataRequest;
                 this.contador = 0;
                 this.mensajeMostrado = false;
                 this.mensajeAbierto = true;

@@ -30,7 +30,7 @@ namespace SharkClock32
         private string Type = "";
         private string Time = "";
         private string Lastname = "";
-        private string Firstsname = "";
+        private string Firstname = "";
         private string Mi = "";
         private string Timeout = "";
         private string Totalhours = "";
@@ -53,7 +53,7 @@ namespace SharkClock32
         public string type { get { return Type; } set { Type = value; } }
         public string time { get { return Time; } set { Time = value; } }
         public string lastname { get { return Lastname; } set { Lastname = value; } }
-        public string firstname { get { return Firstsname; } set { Firstsname = value; } }
+        public string firstname { get { return Firstname; } set { Firstname = value; } }
         public string mi { get { return Mi; } set { Mi = value; } }
         public string timeout { get { return Timeout; } set { Timeout = value; } }
         public string totalhours { get { return Totalhours; } set { Totalhours = value; } }
