@@ -32,9 +32,9 @@ namespace SharkClock32
         Fmd firstFinger;
         Fmd secondFinger;
         /// <summary>
-        /// 0x7fffffff is int.MaxValue, the top of the comparison score range.
+        /// The top of the comparison score range.
         /// </summary>
-        const int PROBABILITY_ONE = 0x7fffffff;
+        const int PROBABILITY_ONE = int.MaxValue;
         private bool encontrado = false;
         private IList<Employee> listaEmpleadosLocal = null;
         private Employees listaEmpleadosAPI = null;
