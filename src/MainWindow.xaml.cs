@@ -131,14 +131,8 @@ namespace SharkClock32
             // clock line.
             dateActual=dateActual.AddDays(configuracion.diferenciaDias.Days);
             var indexDay = (int)dateActual.DayOfWeek;
-            dateActual = DateTime.Now;
-            dateActual = dateActual.AddDays(configuracion.diferenciaDias.Days);
             var day = dateActual.Day;
-            dateActual = DateTime.Now;
-            dateActual = dateActual.AddDays(configuracion.diferenciaDias.Days);
             var month = dateActual.Month;
-            dateActual = DateTime.Now;
-            dateActual = dateActual.AddDays(configuracion.diferenciaDias.Days);
             var year = dateActual.Year;
             
             // DayOfWeek counts from Sunday as 0, so daysName and defaultDaysName need seven
@@ -213,8 +207,6 @@ namespace SharkClock32
                 getEmployees param = new getEmployees();
                 param.api_token = this.api_token;
                 var json = JsonConvert.SerializeObject(param);
-                ASCIIEncoding encoding = new ASCIIEncoding();
-                byte[] data = encoding.GetBytes(json);
                 WebRequest request = WebRequest.Create(cadena);
                 request.Method = "POST";
                 request.ContentType = "application/json";
@@ -249,8 +241,6 @@ namespace SharkClock32
             getEmployees param = new getEmployees();
             param.api_token = this.api_token;
             var json = JsonConvert.SerializeObject(param);
-            ASCIIEncoding encoding = new ASCIIEncoding();
-            byte[] data = encoding.GetBytes(json);
             WebRequest request = WebRequest.Create(cadena);
             request.Method = "POST";
             request.ContentType = "application/json";
@@ -270,8 +260,7 @@ namespace SharkClock32
             }
             else
             {
-                ResultSettingsAPI configuracion = new ResultSettingsAPI();
-                this.configuracion = configuracion;
+                this.configuracion = new ResultSettingsAPI();
             }
             this.api_connected=configuracion.api_connected;
             this.api=configuracion.api;
@@ -294,7 +283,7 @@ namespace SharkClock32
             TimeSpan result = serverTime.Subtract(actualClocktime);
             this.configuracion.diferencia = result;
 
-            DateTime actualDateTime = Convert.ToDateTime(DateTime.Today);
+            DateTime actualDateTime = DateTime.Today;
             DateTime serverDateTime = Convert.ToDateTime(configuracion.date);
             TimeSpan resultDate = serverDateTime.Subtract(actualDateTime);
             this.configuracion.diferenciaDias = resultDate;
@@ -348,8 +337,6 @@ namespace SharkClock32
                 getEmployees param = new getEmployees();
                 param.api_token = this.api_token;
                 var json = JsonConvert.SerializeObject(param);
-                ASCIIEncoding encoding = new ASCIIEncoding();
-                byte[] data = encoding.GetBytes(json);
 
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(cadena);
                 request.Method = "POST";
@@ -634,10 +621,7 @@ namespace SharkClock32
 
                     if (resultConversion.ResultCode != Constants.ResultCode.DP_SUCCESS)
                     {
-                        if (resultConversion.ResultCode != Constants.ResultCode.DP_SUCCESS)
-                        {
-                            throw new Exception("" + resultConversion.ResultCode);
-                        }
+                        throw new Exception("" + resultConversion.ResultCode);
                     }
 
 
@@ -743,11 +727,6 @@ namespace SharkClock32
             param.api_token = this.api_token;
             var json = JsonConvert.SerializeObject(param);
 
-
-            ASCIIEncoding encoding = new ASCIIEncoding();
-            byte[] data = encoding.GetBytes(json);
-
-
             WebRequest request = WebRequest.Create(cadena);
             request.Method = "POST";
             request.ContentType = "application/json";
@@ -796,9 +775,8 @@ namespace SharkClock32
 
         public bool abrirLector()
         {
-            Constants.ResultCode resultadoLectura = Constants.ResultCode.DP_DEVICE_FAILURE;
             // Cooperative priority lets other programs share the reader.
-            resultadoLectura = this.lectorSeleccionado.Open(Constants.CapturePriority.DP_PRIORITY_COOPERATIVE);
+            Constants.ResultCode resultadoLectura = this.lectorSeleccionado.Open(Constants.CapturePriority.DP_PRIORITY_COOPERATIVE);
             if (resultadoLectura != Constants.ResultCode.DP_SUCCESS)
             {
                 MessageBox.Show("Error " + resultadoLectura);
@@ -875,11 +853,6 @@ namespace SharkClock32
             param.ip = ip;
             param.api_token = this.api_token;
             var json = JsonConvert.SerializeObject(param);
-            
-
-            ASCIIEncoding encoding = new ASCIIEncoding();
-            byte[] data = encoding.GetBytes(json);
-
 
             WebRequest request = WebRequest.Create(cadena);
             request.Method = "POST";
